@@ -34,6 +34,7 @@ namespace CompileScript.Tests
 			Assert.False(bSuccess);
 			Assert.Contains(log, l => l.StartsWith("/usr/bin/mcs"));
 			Assert.Contains(Path.Combine(dir, "Bad.cs") + "(1,18) : error CS1525: Unexpected symbol `;'", log);
+			Assert.False(File.Exists(Path.Combine(dir, "Bad.dll")));
 
 			log = Compile(new CCompileScript(), "Warn", "class C { void M() { int x = 1; } }", new string[0]);
 			Assert.False(bSuccess);
@@ -55,6 +56,7 @@ namespace CompileScript.Tests
 		[Fact]
 		public void ExceptionGivesFalseAndItsText()
 		{
+			bSuccess = true;
 			string[] log = new CCompileScript().GenerateAssemblyFrom(Path.Combine(dir, "Missing.cs"), Path.Combine(dir, "Missing.dll"), dir, false, new string[0], ref bSuccess);
 			Assert.False(bSuccess);
 			Assert.StartsWith("System.IO.FileNotFoundException", Assert.Single(log));
