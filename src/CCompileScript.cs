@@ -61,33 +61,33 @@ namespace CompileScript
 				{
 					bSuccess = true;
 					// Success
-					arrlist.Add( String.Format("Compiler returned with result code: " + cresultsSource.NativeCompilerReturnValue.ToString()) );
+					arrlist.Add( "Compiler returned with result code: " + cresultsSource.NativeCompilerReturnValue.ToString() );
 					// Reading CompiledAssembly loads the generated DLL into the current domain.
-					arrlist.Add( String.Format("Generated assembly name: " + cresultsSource.CompiledAssembly.FullName) );
+					arrlist.Add( "Generated assembly name: " + cresultsSource.CompiledAssembly.FullName );
 
 					if (cresultsSource.PathToAssembly == null)
 					{
-						arrlist.Add( String.Format("The assembly has been generated in memory.") );
+						arrlist.Add( "The assembly has been generated in memory." );
 					}
 					else
 					{
-						arrlist.Add( String.Format("Path to assembly: " + cresultsSource.PathToAssembly) );
+						arrlist.Add( "Path to assembly: " + cresultsSource.PathToAssembly );
 					}
 
 					// Temporary files
 					if (cresultsSource.TempFiles.KeepFiles == false)
 					{
-						arrlist.Add( String.Format("Temporary build files were deleted.") );
+						arrlist.Add( "Temporary build files were deleted." );
 					}
 					else
 					{
-						arrlist.Add( String.Format("Temporary build files were not deleted.") );
+						arrlist.Add( "Temporary build files were not deleted." );
 						System.Collections.IEnumerator tempEnum = cresultsSource.TempFiles.GetEnumerator();
 
 						int i = 0;
 						while (tempEnum.MoveNext())
 						{
-							arrlist.Add( String.Format("TempFile " + i.ToString() + ": " + (String)tempEnum.Current ));
+							arrlist.Add( "TempFile " + i.ToString() + ": " + (String)tempEnum.Current );
 							i++;
 						}
 					}

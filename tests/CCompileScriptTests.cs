@@ -7,7 +7,7 @@ namespace CompileScript.Tests
 {
 	public class CCompileScriptTests
 	{
-		string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+		string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "{" + Path.GetRandomFileName())).FullName;
 		bool bSuccess;
 
 		string[] Compile(CCompileScript compiler, string name, string code, string[] refAssemblies)
