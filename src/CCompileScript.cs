@@ -47,7 +47,7 @@ namespace CompileScript
 				{
 					for (int i=0; i<cresultsSource.Output.Count; i++)
 					{
-						arrlist.Add( cresultsSource.Output[i].ToString() );
+						arrlist.Add( cresultsSource.Output[i] );
 					}
 
 					// Compile errors
